@@ -6,9 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using ReflectionStudio.Components.UserControls;
-using ReflectionStudio.Core.Common;
-using ReflectionStudio.PrimaryTypes;
-using ReflectionStudio.Components.Controls;
 using System.Data;
 
 using INTEX.DataBase.Tools;
@@ -20,12 +17,10 @@ using Labs.Filtering;
 using System.Data.OracleClient;
 
 
-using INTEX.Exception;
 
 
 using ReflectionStudio.Core.Events;
 using ReflectionStudio.Core.Helpers;
-using ReflectionStudio.Components.Controls.WPF.DataGridSearchSubMenu;
 
 
 
@@ -66,6 +61,9 @@ namespace MVLABEL
         public MVLABEL()
         {
             InitializeComponent();
+            // Wired here: the XAML root's Loaded attribute makes the markup compiler name the type as
+            // MVLABEL.MVLABEL, which inside namespace MVLABEL does not resolve.
+            this.Loaded += Window_Loaded;
             this.Name = "打印标签";
 
         }

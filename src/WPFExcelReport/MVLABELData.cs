@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Data;
-using INTEX.Exception;
 using INTEX.DataBase.Tools;
 #region INTEX BASE DLL Version 1.0
 using System.Windows;

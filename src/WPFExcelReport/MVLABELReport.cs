@@ -9,17 +9,13 @@ using System.Windows.Controls;
 #region INTEX BASE DLL Version 1.0
 
 using ReflectionStudio.Components.UserControls;
-using ReflectionStudio.Core.Common;
-using ReflectionStudio.PrimaryTypes;
 
 
 using System.Windows;
 using Labs.Filtering;
-using ReflectionStudio.Components.Controls;
 
 #endregion
 using System.CodeDom.Compiler;
-using ReflectionStudio.Components.Controls.WPF.DataGridSearchSubMenu;
 
   
 
