@@ -238,7 +238,7 @@ namespace MVLABEL
         private void btnEXCEL_Click(object sender, RoutedEventArgs e)
         {
             m_DataX = new MVLABELData(dicParamater);
-            ((Microsoft.Office.Interop.Excel._Application)m_DataX.exAgent._app).Visible = false;
+            m_DataX.exAgent._app.Visible = false;
             m_DataX.OracleDB = this.OracleDB;
             m_DataX.proxy = this.proxy;
 

@@ -24,7 +24,7 @@ namespace WPFExcelReport
             if (fileType == "OpenExcel")
             {
                 exAgent.Save("");
-                ((Microsoft.Office.Interop.Excel._Application)exAgent._app).Visible = true;
+                exAgent._app.Visible = true;
             }
         }
     }

@@ -13,12 +13,7 @@ namespace Microsoft.Office.Interop.Excel
 {
     public enum XlBuiltInDialog { xlDialogPrinterSetup = 9 }
 
-    public interface _Application
-    {
-        bool Visible { get; set; }
-    }
-
-    public class Application : _Application
+    public class Application
     {
         /// <summary>Each printer dialog shown and each sheet printed, in order.</summary>
         public readonly List<string> Printed = new List<string>();
