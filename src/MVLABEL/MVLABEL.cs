@@ -167,7 +167,7 @@ namespace MVLABEL
         {
             DataSet dsResult = new DataSet();
             DataTable dsTemp;
-            string strARTTYPE = this.txtARTTYPE.Text.ToString().Trim();
+            string strARTTYPE = this.txtARTTYPE.Text.Trim();
 
             try
             {
@@ -204,8 +204,8 @@ namespace MVLABEL
         /// </summary>
         private void btnPrint_Click(object sender, RoutedEventArgs e)
         {
-            string strART = txtARTICLE.Text.ToString().Trim();
-            string strColor = txtCOLOR.Text.ToString().Trim();
+            string strART = txtARTICLE.Text.Trim();
+            string strColor = txtCOLOR.Text.Trim();
 
             DataSet dsTemp = m_Data.GetLableContent(strART, strColor);
 
@@ -251,8 +251,8 @@ namespace MVLABEL
 
         private void btnPrintExcel_Click(object sender, RoutedEventArgs e)
         {
-            string strART = txtARTICLE.Text.ToString().Trim();
-            string strColor = txtCOLOR.Text.ToString().Trim();
+            string strART = txtARTICLE.Text.Trim();
+            string strColor = txtCOLOR.Text.Trim();
 
             DataSet dsTemp = m_Data.GetLableContent(strART, strColor);
 
