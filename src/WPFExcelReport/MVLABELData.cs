@@ -177,9 +177,7 @@ from vaart where trim(vaaart) = :article
                 // caught and traced and an empty DataSet is returned.
                 foreach (DataRow dw in dsTempResult.Tables[0].Rows)
                 {
-                    string RUCK = GetCOMP(dw);
-                   
-                    dw["COMP"] = RUCK;
+                    dw["COMP"] = GetCOMP(dw);
                 }
 
                 dsResult.Merge(dsTempResult);
