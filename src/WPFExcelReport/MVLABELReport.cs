@@ -67,10 +67,7 @@ namespace WPFExcelReport
         {
             try
             {
-                // The queue and the CellName/CellValue fields are set but never used to write
-                // anything.
-                Queue q = new Queue();
-                q.Clear();
+                // CellName is set but never read.
                 string date = "";
                 foreach( DataRow dw in dtSource.Rows)
                 {
@@ -124,17 +121,12 @@ namespace WPFExcelReport
         }
 
         /// <summary>
-        /// The columns and start-position arguments are ignored; the table is always written
-        /// starting at row 3, column 1.
+        /// The columns argument is ignored; the table is written from row xStart, column yStart.
         /// </summary>
         public  void FillInExcelData(ArrayList columns, DataSet setSoruce, int xStart = 2, int yStart = 1)
         {
             try
             {
-                int iBeginRow = xStart;
-                int iBeginCol = yStart;
-
-
                 DataTable dtSource = setSoruce.Tables["WASTAMM"];
 
 
@@ -159,7 +151,7 @@ namespace WPFExcelReport
                 dtClone.Merge(dtSource, false, MissingSchemaAction.Ignore);
 
 
-                this.exAgent.DataTableToExcel(dtClone, 3, 1);
+                this.exAgent.DataTableToExcel(dtClone, xStart, yStart);
             }
             catch (System.Exception ex)
             {
